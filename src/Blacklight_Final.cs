@@ -31,6 +31,7 @@ namespace Popo{
                 // The flag is consumed so each charge event plays its effects once.
                 eventBehaviour.charge = false;
                 canPlay = true;
+                stopwatch = 0;
                 EffectManager.SimpleMuzzleFlash(DBZUtils.Prefabs.chargeFXCyan, gameObject, "muzzleHandR", false);
                 EffectManager.SimpleMuzzleFlash(DBZUtils.Prefabs.chargeFXCyan, skillBehaviour.gameObject, "muzzleHandL", false);
                 AkSoundEngine.PostEvent(chargeSFX, gameObject);

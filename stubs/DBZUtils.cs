@@ -196,6 +196,9 @@ namespace DBZUtils
             animator = GetModelAnimator();
         }
 
+        /// <summary>A skill of the mod's own can take over from any of them.</summary>
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
+
         protected void AdjustModelForwardAimVector()
         {
             var aim = GetAimRay().direction;

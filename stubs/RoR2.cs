@@ -166,7 +166,7 @@ namespace RoR2
         /// <summary>Puts the skill's state on the machine that its def names, if that machine can be interrupted.</summary>
         public bool ExecuteIfReady()
         {
-            var machine = GetComponents<EntityStateMachine>().First(m => m.customName == skillDef.activationStateMachineName);
+            var machine = EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
             var state = skillDef.activationState.Instantiate();
             if (state is BaseSkillState skillState) skillState.activatorSkillSlot = this;
             return machine.SetInterruptState(state, skillDef.interruptPriority);
@@ -179,6 +179,8 @@ namespace RoR2
         public SerializableEntityStateType initialStateType, mainStateType;
         public EntityState state { get; private set; }
         public EntityState nextState { get; private set; }
+
+        public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName) => gameObject.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == customName);
 
         void Start()
         {

@@ -44,7 +44,9 @@ public abstract class GameTest : IDisposable
         return gameObject;
     }
 
-    protected static void Step(float seconds)
+    protected static EntityStateMachine Machine(GameObject body, string customName) => EntityStateMachine.FindByCustomName(body, customName);
+
+    protected static void Step(double seconds)
     {
         for (int i = 0; i < Math.Round(seconds / Time.fixedDeltaTime); i++) Engine.Step();
     }
