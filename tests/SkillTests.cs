@@ -105,4 +105,50 @@ public class SkillTests : GameTest
         Step(0.5);
         Assert.IsType<BeastKamehameha>(Machine(body, "NoMovement").state);
     }
+
+    static GenericSkill SwitchSkill(GameObject body) => body.GetComponents<GenericSkill>().Single(s => s.skillDef == body.GetComponent<SkillSwitchBehaviour>().secondarySkillDefList[1]);
+
+    [Fact]
+    public void KiBlastAlternatesRightAndLeftHand()
+    {
+        var body = Spawn("POPO_NAME", Vector3.zero);
+        Step(0.02);
+        for (int shot = 0; shot < 2; shot++)
+        {
+            Assert.True(SwitchSkill(body).ExecuteIfReady());
+            Step(0.02);
+        }
+        Assert.Equal(new[] { "KiBlastR", "KiBlastL" }, Model(body).GetComponent<Animator>().played);
+        Assert.Equal(new[] { "muzzleHandR", "muzzleHandL" }, EffectManager.played.Select(e => e.muzzleName));
+    }
+
+    [Fact]
+    public void RayBlastStrikesTheLockedEnemyByBackupMagazinesOnTheServerOnly()
+    {
+        var body = Spawn("SWOLOSSJB_NAME", Vector3.zero);
+        float Fire()
+        {
+            EffectManager.played.Clear();
+            var target = body.GetComponent<DBZAimIndicator>().target;
+            float before = target ? target.healthComponent.health : 0;
+            Assert.True(SwitchSkill(body).ExecuteIfReady());
+            Step(0.02);
+            return target ? before - target.healthComponent.health : 0;
+        }
+        int Spawned(GameObject prefab) => EffectManager.played.Count(e => e.effectPrefab == prefab);
+
+        Step(0.02);
+        Fire();
+        Assert.Equal(0, Spawned(DBZUtils.Prefabs.rayBlastEffect) + Spawned(DBZUtils.Prefabs.rayBlastImpactEffect));
+
+        Spawn("POPO_NAME", new Vector3(0, 1, 20), TeamIndex.Monster);
+        Step(0.02);
+        Assert.Equal(24f * 1.5f, Fire(), 3);
+        body.GetComponent<Inventory>().GiveItem(RoR2Content.Items.SecondarySkillMagazine, 3);
+        Assert.Equal(24f * 1.5f * 3, Fire(), 3);
+        Assert.Equal((16, 1), (Spawned(DBZUtils.Prefabs.rayBlastEffect), Spawned(DBZUtils.Prefabs.rayBlastImpactEffect)));
+        UnityEngine.Networking.NetworkServer.active = false;
+        try { Assert.Equal(0f, Fire()); }
+        finally { UnityEngine.Networking.NetworkServer.active = true; }
+    }
 }
