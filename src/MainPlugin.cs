@@ -206,7 +206,7 @@ namespace Popo
                 bossItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Boss Item", "Coefficient"), 0.003f, new ConfigDescription("")).Value,
                 redItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Red Item", "Coefficient"), 0.0035f, new ConfigDescription("")).Value,
                 lunarItemMaxCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Lunar Item Max Coefficient", "Coefficient"), 0.004f, new ConfigDescription("Random chance between 0 and this value.")).Value,
-                moddedTierItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Ki Spent", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
+                moddedTierItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Modded Tier Item", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
 
                 baseDamageDealtCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Damage Dealt", "Coefficient"), 0.0000005f, new ConfigDescription("FinalValue = xDamageDealt * baseDamageCoefficient * powerupCount. Item procs count towards powerup gains.")).Value,
                 baseDamageTakenCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Damage Taken", "Coefficient"), 0.000005f, new ConfigDescription("FinalValue = xDamageTaken * baseDamageCoefficient * powerupCount")).Value,
@@ -351,7 +351,7 @@ namespace Popo
                 bossItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Boss Item", "Coefficient"), 0.003f, new ConfigDescription("")).Value,
                 redItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Red Item", "Coefficient"), 0.0035f, new ConfigDescription("")).Value,
                 lunarItemMaxCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Lunar Item Max Coefficient", "Coefficient"), 0.004f, new ConfigDescription("Random chance between 0 and this value.")).Value,
-                moddedTierItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Ki Spent", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
+                moddedTierItemCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Modded Tier Item", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
 
                 baseDamageDealtCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Damage Dealt", "Coefficient"), 0.0000005f, new ConfigDescription("FinalValue = xDamageDealt * baseDamageCoefficient * powerupCount. Item procs count towards powerup gains.")).Value,
                 baseDamageTakenCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Damage Taken", "Coefficient"), 0.000005f, new ConfigDescription("FinalValue = xDamageTaken * baseDamageCoefficient * powerupCount")).Value,

@@ -91,4 +91,19 @@ public class LoadTests : GameTest
         }
         Assert.NotNull(Spawn("POPO_NAME", Vector3.zero).GetComponent<ModelLocator>().modelTransform.Find("Punch"));
     }
+
+    [Fact]
+    public void AFormsEditedConfigFileIsWhatTheNextLoadUses()
+    {
+        var configPath = Path.Combine(Path.GetTempPath(), "popo-tests-" + System.Guid.NewGuid());
+        Directory.CreateDirectory(configPath);
+        File.WriteAllText(Path.Combine(configPath, "Mr. Swolo (SSJ2)Body.cfg"), "[Powerup: Stat Multiplier]\nMultiplier = 3\n[Hidden Survivor]\nHidden = false\n[Powerup: Ki Spent]\nCoefficient = 0.5\n");
+        Load(configPath);
+        var ssj2 = ContentAddition.survivorDefs.Last(s => s.displayNameToken == "SWOLOSSJ2_NAME");
+        Assert.Equal(36f, ssj2.bodyPrefab.GetComponent<CharacterBody>().baseDamage, 3);
+        Assert.False(ssj2.hidden);
+        var memory = DBZSurvivorCatalog.GetDBZSurvivorDef("SWOLOSSJ2_NAME").memory;
+        Assert.Equal((0.5f, 0.0025f), (memory.spentKiCoefficient, memory.moddedTierItemCoefficient));
+        Assert.Contains("[Powerup: Modded Tier Item]", File.ReadAllText(Path.Combine(configPath, "Mr. PopoBody.cfg")));
+    }
 }
