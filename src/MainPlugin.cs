@@ -103,7 +103,7 @@ namespace Popo
             ContentAddition.AddEntityState<DashState1h>(out _);
             ContentAddition.AddEntityState<FireDashKamehameha>(out _);
             ContentAddition.AddEntityState<ChargeDashKamehameha>(out _);
-            ContentAddition.AddEntityState<ChargeDashKamehameha>(out _);
+            ContentAddition.AddEntityState<GetBlack>(out _);
             ContentAddition.AddEntityState<DashState2h>(out _);
             ContentAddition.AddEntityState<DashDealKamehamehaFireState>(out _);
             ContentAddition.AddEntityState<KiBlast>(out _);

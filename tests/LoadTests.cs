@@ -21,6 +21,7 @@ public class LoadTests : GameTest
         Assert.Equal(new[] { false, true, true, true, true, true, true }, FirstLoad.Select(s => s.hidden));
         Assert.Equal("Energy Absorption", Language.GetString("POPO_PASSIVE_NAME"));
         Assert.Contains(typeof(PopoSuccOrb), OrbAPI.orbs);
+        Assert.Contains(typeof(GetBlack), ContentAddition.entityStates);
         Assert.All(FirstLoad, s => Assert.NotNull(s.bodyPrefab.GetComponent<PopoSuccBehaviour>()));
     }
 

@@ -151,4 +151,34 @@ public class SkillTests : GameTest
         try { Assert.Equal(0f, Fire()); }
         finally { UnityEngine.Networking.NetworkServer.active = true; }
     }
+
+    [Fact]
+    public void TheSecondFormStartsInGetBlackWhichFlashesOnceAfterItsDuration()
+    {
+        var body = Spawn("POPO2_NAME", Vector3.zero);
+        var animator = Model(body).GetComponent<Animator>();
+        animator.SetBool("beamOver", true);
+        Step(0.02);
+        Assert.IsType<GetBlack>(Machine(body, "NoMovement").state);
+        Assert.Null(Model(body).GetComponent<CharacterModel>());
+        Assert.All(Model(body).GetComponentsInChildren<SkinnedMeshRenderer>(), mesh => Assert.Equal(("HGStandard", null), (mesh.material.shader.name, mesh.material.shaderKeywords)));
+        Assert.False(animator.GetBool("beamOver"));
+
+        Step(0.66);
+        Assert.Empty(EffectManager.played);
+        Step(0.04);
+        Assert.True(animator.GetBool("beamOver"));
+        Step(0.2);
+        var flash = Assert.Single(EffectManager.played);
+        Assert.Equal((Popo.Prefabs.getBlackEffect, "muzzleHandL"), (flash.effectPrefab, flash.muzzleName));
+    }
+
+    [Fact]
+    public void TheBaseFormStartsNoGetBlack()
+    {
+        var body = Spawn("POPO_NAME", Vector3.zero);
+        Step(0.02);
+        Assert.IsType<EntityStates.Idle>(Machine(body, "NoMovement").state);
+        Assert.NotNull(Model(body).GetComponent<CharacterModel>());
+    }
 }
