@@ -155,7 +155,6 @@ namespace DBZUtils
         public static readonly GameObject rayBlastEffect = new GameObject("RayBlastEffect", false);
         public static readonly GameObject rayBlastImpactEffect = new GameObject("RayBlastImpactEffect", false);
         public static readonly GameObject popoSuccEffect = new GameObject("PopoSuccEffect", false);
-        public static readonly GameObject kamehamehaBeam = new GameObject("KamehamehaBeam", false);
     }
 
     public static class Sounds
@@ -208,7 +207,6 @@ namespace DBZUtils
         /// <summary>Each enemy body within radius of the aim ray from the muzzle takes body damage x coefficient.</summary>
         protected void FireBeam(string muzzle, float radius, float coefficient)
         {
-            EffectManager.SimpleMuzzleFlash(Prefabs.kamehamehaBeam, gameObject, muzzle, false);
             var ray = new Ray(FindModelChild(muzzle).position, GetAimRay().direction);
             var team = characterBody.teamComponent.teamIndex;
             foreach (var enemy in Engine.Live<CharacterBody>().Where(b => b.teamComponent.teamIndex != team))

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace RoR2
 {
-    public enum HullClassification { Human, Golem, BeetleQueen }
+    public enum HullClassification { Human }
 
     public enum TeamIndex { None = -1, Neutral, Player, Monster }
 
