@@ -12,6 +12,15 @@ public class SkillTests : GameTest
     static AnimationEventBehaviour Events(GameObject body) => Model(body).GetComponent<AnimationEventBehaviour>();
     static GenericSkill Secondary(GameObject body) => body.GetComponent<SkillLocator>().secondary;
 
+    GameObject SpawnUsingSecondary(string nameToken)
+    {
+        var body = Spawn(nameToken, Vector3.zero);
+        Step(0.02);
+        Assert.True(Secondary(body).ExecuteIfReady());
+        Step(0.02);
+        return body;
+    }
+
     [Fact]
     public void DashOneHandedKamehamehaDashesBlinksBackUnlessAWallIsThereThenChargesAndFires()
     {
@@ -52,10 +61,7 @@ public class SkillTests : GameTest
     [Fact]
     public void DashDualKamehamehaHandsOnToItsFireStateOnTheNextStateEvent()
     {
-        var body = Spawn("POPO2_NAME", Vector3.zero);
-        Step(0.02);
-        Assert.True(Secondary(body).ExecuteIfReady());
-        Step(0.02);
+        var body = SpawnUsingSecondary("POPO2_NAME");
         Assert.IsType<DashState2h>(Machine(body, "NoMovement").state);
 
         Events(body).nextState = true;
@@ -68,10 +74,7 @@ public class SkillTests : GameTest
     [Fact]
     public void FinalDualKamehamehaFlashesBothHandsAndPlaysTheChargeSoundTwiceOnEveryChargeEvent()
     {
-        var body = Spawn("SWOLO_NAME", Vector3.zero);
-        Step(0.02);
-        Assert.True(Secondary(body).ExecuteIfReady());
-        Step(0.02);
+        var body = SpawnUsingSecondary("SWOLO_NAME");
         Assert.IsType<FinalDualKamehameha>(Machine(body, "NoMovement").state);
         Assert.Empty(AkSoundEngine.posted);
         Assert.Empty(EffectManager.played);
