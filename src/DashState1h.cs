@@ -74,7 +74,7 @@ namespace Popo{
                         characterMotor.rootMotion += blinkVector * (speedCoefficient * Time.fixedDeltaTime);
                     }
                 }
-                else{
+                else if (isAuthority){
                     SetState();
                 }
             }

@@ -43,10 +43,12 @@ public class SkillTests : GameTest
         Assert.Equal(18f, walled.transform.position.z - open.transform.position.z, 3);
         Assert.Equal(0, Events(open).dashCount);
 
+        walled.GetComponent<CharacterBody>().hasEffectiveAuthority = false;
         foreach (var body in bodies) Events(body).stopDash = true;
         Step(0.04);
         var animator = Model(open).GetComponent<Animator>();
         Assert.IsType<ChargeDashKamehameha>(Machine(open, "NoMovement").state);
+        Assert.IsType<DashState1h>(Machine(walled, "NoMovement").state);
         Assert.False(animator.GetBool("chargeOver"));
         var health = enemy.GetComponent<HealthComponent>();
         Assert.Equal(110f, health.health);
