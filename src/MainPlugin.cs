@@ -183,15 +183,15 @@ namespace Popo
 
             // The base form can power up. The final form is the one that turns this off.
             bodyComponent.GetComponent<KiBehaviour>().hasPowerup = true;
-            var rmemory = ScriptableObject.CreateInstance<DBZSurvivorDef>();
-            rmemory.vfxColor = DBZSurvivorDef.VFXColor.None;
+            var dbzSurvivorDef = ScriptableObject.CreateInstance<DBZSurvivorDef>();
+            dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.None;
 
-            rmemory.config = config;
-            rmemory.powerupBodyList = powerupBodyList;
+            dbzSurvivorDef.config = config;
+            dbzSurvivorDef.powerupBodyList = powerupBodyList;
             // Bind returns the value already stored in the config file if one exists. The default
             // written here only applies when the entry is first created. The values are read once
             // at load, so edits to the file take effect on the next start.
-            rmemory.memory = new DBZSurvivorDef.PowerupMemory
+            dbzSurvivorDef.memory = new DBZSurvivorDef.PowerupMemory
             {
                 spentKiCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Ki Spent", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
 
@@ -216,43 +216,43 @@ namespace Popo
             };
             // The catalog is keyed by baseNameToken, so the token must be assigned before this
             // call.
-            DBZSurvivorCatalog.AddDBZSurvivorDef(bodyComponent.baseNameToken, rmemory);
+            DBZSurvivorCatalog.AddDBZSurvivorDef(bodyComponent.baseNameToken, dbzSurvivorDef);
 
-            var mainState = bodyComponent.GetComponent<EntityStateMachine>();
+            var stateMachine = bodyComponent.GetComponent<EntityStateMachine>();
             // Only the main state is replaced here. The base form keeps the prefab's initial
             // state, unlike the powerup forms.
-            mainState.mainStateType = new SerializableEntityStateType(typeof(DBZCharacterMain));
+            stateMachine.mainStateType = new SerializableEntityStateType(typeof(DBZCharacterMain));
 
             // The same description text is reused for every form.
-            string nesting = "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > ";
+            string description = "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > ";
             string fantasyOutro = "..and so he left.";
-            string fantasyOmae = "..and so he vanished.";
+            string fantasyFail = "..and so he vanished.";
 
             // These token names must match baseNameToken and subtitleNameToken set above.
             LanguageAPI.Add("POPO_NAME", SURVIVORNAME);
-            LanguageAPI.Add("POPO_DESCRIPTION", nesting);
+            LanguageAPI.Add("POPO_DESCRIPTION", description);
             LanguageAPI.Add("POPO_SUBTITLE", "");
             LanguageAPI.Add("POPO_OUTRO", fantasyOutro);
-            LanguageAPI.Add("POPO_FAIL", fantasyOmae);
+            LanguageAPI.Add("POPO_FAIL", fantasyFail);
 
             survivorDef.primaryColor = bodyComponent.bodyColor;
             // Sort positions run from 12.0 to 12.6 across the forms, so character select lists
             // them in transformation order.
             survivorDef.desiredSortPosition = 12f;
 
-            SkillLocator component = bodyComponent.gameObject.GetComponent<SkillLocator>();
-            AddPassive(component);
-            AddPrimary(component);
+            SkillLocator skillLocator = bodyComponent.gameObject.GetComponent<SkillLocator>();
+            AddPassive(skillLocator);
+            AddPrimary(skillLocator);
             // The prefix passed here is the survivor key, so the tokens become "POPO_M2_NAME" and
             // "POPO_M2_DESCRIPTION".
-            AddSecondary(SURVIVORNAMEKEY, component, "_M2_NAME", "Dash One-Handed Kamehameha", "_M2_DESCRIPTION", "<style=cIsUtility>Evade</style> backwards twice then charge up a powerful single-handed Kamehameha for <style=cIsDamage>90% damage</style>.", new SerializableEntityStateType(typeof(DashState1h)));
+            AddSecondary(SURVIVORNAMEKEY, skillLocator, "_M2_NAME", "Dash One-Handed Kamehameha", "_M2_DESCRIPTION", "<style=cIsUtility>Evade</style> backwards twice then charge up a powerful single-handed Kamehameha for <style=cIsDamage>90% damage</style>.", new SerializableEntityStateType(typeof(DashState1h)));
             // This must come after AddSecondary. The switch reads skillLocator.secondary to build
             // its pair of skill defs.
-            AddKiBlastSwitch(component);
-            AddUtility(component);
-            AddSpecial(SURVIVORNAMEKEY, component, "_SPEC_NAME", "Kamehameha", "_SPEC_DESCRIPTION", "Charge up a powerful single-handed Kamehameha for <style=cIsDamage>120% damage</style>.", new SerializableEntityStateType(typeof(BaseKamehamehaState)));
+            AddKiBlastSwitch(skillLocator);
+            AddUtility(skillLocator);
+            AddSpecial(SURVIVORNAMEKEY, skillLocator, "_SPEC_NAME", "Kamehameha", "_SPEC_DESCRIPTION", "Charge up a powerful single-handed Kamehameha for <style=cIsDamage>120% damage</style>.", new SerializableEntityStateType(typeof(BaseKamehamehaState)));
 
-            var indicator = bodyComponent.gameObject.AddComponent<DBZAimIndicator>();
+            bodyComponent.gameObject.AddComponent<DBZAimIndicator>();
 
             AddHitBoxes(bodyPrefab.transform);
         }
@@ -319,24 +319,24 @@ namespace Popo
             bodyComponent.skinIndex = 0U;
             bodyComponent.bodyColor = new Color(46 / 255f, 40 / 255f, 46 / 255f);
 
-            KiBehaviour logic = bodyComponent.GetComponent<KiBehaviour>();
-            logic.hasPowerup = true;
+            KiBehaviour kiBehaviour = bodyComponent.GetComponent<KiBehaviour>();
+            kiBehaviour.hasPowerup = true;
             // The Ki cap scales with the multiplier, so a form at 1.6 holds 1.6.
-            logic.maxKiValue = 1f * PowerLevelBoost;
+            kiBehaviour.maxKiValue = 1f * PowerLevelBoost;
 
-            EntityStateMachine entityComponent = bodyComponent.GetComponent<EntityStateMachine>();
+            EntityStateMachine stateMachine = bodyComponent.GetComponent<EntityStateMachine>();
             // Powerup forms enter through a dedicated spawn state before reaching the main state.
-            entityComponent.initialStateType = new SerializableEntityStateType(typeof(BasePowerupSpawnState));
-            entityComponent.mainStateType = new SerializableEntityStateType(typeof(DBZCharacterMain));
+            stateMachine.initialStateType = new SerializableEntityStateType(typeof(BasePowerupSpawnState));
+            stateMachine.mainStateType = new SerializableEntityStateType(typeof(DBZCharacterMain));
 
-            var rmemory = ScriptableObject.CreateInstance<DBZSurvivorDef>();
+            var dbzSurvivorDef = ScriptableObject.CreateInstance<DBZSurvivorDef>();
 
-            rmemory.config = config;
+            dbzSurvivorDef.config = config;
             // This is assigned here for all forms. The final-form case below overrides it with
             // null.
-            rmemory.powerupBodyList = powerupBodyList;
+            dbzSurvivorDef.powerupBodyList = powerupBodyList;
 
-            rmemory.memory = new DBZSurvivorDef.PowerupMemory
+            dbzSurvivorDef.memory = new DBZSurvivorDef.PowerupMemory
             {
                 spentKiCoefficient = config.Bind<float>(new ConfigDefinition("Powerup: Ki Spent", "Coefficient"), 0.0025f, new ConfigDescription("")).Value,
 
@@ -363,7 +363,7 @@ namespace Popo
             // This is set before the switch, so no case needs to repeat it.
             bodyComponent.aimOriginTransform.localPosition = new Vector3(0, 1f, 0);
 
-            SkillLocator component = bodyComponent.gameObject.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = bodyComponent.gameObject.GetComponent<SkillLocator>();
 
             // The case labels are the name constants, so survivorName must be passed as exactly
             // one of them.
@@ -372,130 +372,130 @@ namespace Popo
                 case SURVIVOR2NAME:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -1.05f, 0f);
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.None;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.None;
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("popo2").texture;
 
                     survivorDef.desiredSortPosition = 12.1f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
-                    AddSecondary(SURVIVOR2NAME, component, "_M2_NAME", "Dash Dual Kamehameha", "_M2_DESCRIPTION", "<style=cIsUtility>Evade</style> backwards twice then charge up two powerful single-handed Kamehameha for <style=cIsDamage>60% damage</style> each.", new SerializableEntityStateType(typeof(DashState2h)));
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
+                    AddSecondary(SURVIVOR2NAME, skillLocator, "_M2_NAME", "Dash Dual Kamehameha", "_M2_DESCRIPTION", "<style=cIsUtility>Evade</style> backwards twice then charge up two powerful single-handed Kamehameha for <style=cIsDamage>60% damage</style> each.", new SerializableEntityStateType(typeof(DashState2h)));
                     // As in the base form, the Ki blast switch has to follow AddSecondary.
-                    AddKiBlastSwitch(component);
-                    AddUtility(component);
-                    AddSpecial(SURVIVOR2NAME, component, "_SPEC_NAME", "Charge Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>120%-360% damage</style>.", new SerializableEntityStateType(typeof(KamehamehaChargeState)));
+                    AddKiBlastSwitch(skillLocator);
+                    AddUtility(skillLocator);
+                    AddSpecial(SURVIVOR2NAME, skillLocator, "_SPEC_NAME", "Charge Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>120%-360% damage</style>.", new SerializableEntityStateType(typeof(KamehamehaChargeState)));
                     break;
                 case SWOLESURVIVORNAME:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -0.68f, 0f);
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.Gold;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("swolo").texture;
 
                     survivorDef.desiredSortPosition = 12.2f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
-                    AddSecondary(SWOLESURVIVORNAME, component, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
-                    AddKiBlastSwitch(component);
-                    AddUtility(component);
-                    AddSpecial(SWOLESURVIVORNAME, component, "_SPEC_NAME", "3X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-450% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha3XChargeState)));
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
+                    AddSecondary(SWOLESURVIVORNAME, skillLocator, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
+                    AddKiBlastSwitch(skillLocator);
+                    AddUtility(skillLocator);
+                    AddSpecial(SWOLESURVIVORNAME, skillLocator, "_SPEC_NAME", "3X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-450% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha3XChargeState)));
                     break;
                 case SWOLESURVIVORNAME1:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -0.68f, 0f);
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.Gold;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("swoloSSJ").texture;
 
                     survivorDef.desiredSortPosition = 12.3f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
-                    AddSecondary(SWOLESURVIVORNAME1, component, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
-                    AddKiBlastSwitch(component);
-                    AddUtility(component);
-                    AddSpecial(SWOLESURVIVORNAME1, component, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
+                    AddSecondary(SWOLESURVIVORNAME1, skillLocator, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
+                    AddKiBlastSwitch(skillLocator);
+                    AddUtility(skillLocator);
+                    AddSpecial(SWOLESURVIVORNAME1, skillLocator, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
                     break;
                 case SWOLESURVIVORNAME2:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -0.68f, 0f);
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.Gold;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("swoloSSJ2").texture;
 
                     survivorDef.desiredSortPosition = 12.4f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
-                    AddSecondary(SWOLESURVIVORNAME2, component, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
-                    AddKiBlastSwitch(component);
-                    AddUtility(component);
-                    AddSpecial(SWOLESURVIVORNAME2, component, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
+                    AddSecondary(SWOLESURVIVORNAME2, skillLocator, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
+                    AddKiBlastSwitch(skillLocator);
+                    AddUtility(skillLocator);
+                    AddSpecial(SWOLESURVIVORNAME2, skillLocator, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
                     break;
                 case SWOLESURVIVORNAME3:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -0.68f, 0f);
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.Gold;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Gold;
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("swoloSSJ3").texture;
 
                     survivorDef.desiredSortPosition = 12.5f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
-                    AddSecondary(SWOLESURVIVORNAME3, component, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
-                    AddKiBlastSwitch(component);
-                    AddUtility(component);
-                    AddSpecial(SWOLESURVIVORNAME3, component, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
+                    AddSecondary(SWOLESURVIVORNAME3, skillLocator, "_M2_NAME", "Final Dual Kamehameha", "_M2_DESCRIPTION", "Charge up two powerful single-handed Kamehameha for <style=cIsDamage>80% damage</style> each.", new SerializableEntityStateType(typeof(FinalDualKamehameha)));
+                    AddKiBlastSwitch(skillLocator);
+                    AddUtility(skillLocator);
+                    AddSpecial(SWOLESURVIVORNAME3, skillLocator, "_SPEC_NAME", "10X Kamehameha", "_SPEC_DESCRIPTION", "Charge a powerful Kamehameha for <style=cIsDamage>150%-1500% damage</style>.", new SerializableEntityStateType(typeof(Kamehameha10XChargeState)));
                     break;
                 case SWOLESURVIVORNAMEB:
                     bodyComponent.gameObject.GetComponent<ModelLocator>().modelBaseTransform.localPosition = new Vector3(0f, -0.85f, 0f);
 
                     // The final form cannot power up further. Its body list is cleared to match,
                     // so no next form is looked up from it.
-                    logic.hasPowerup = false;
+                    kiBehaviour.hasPowerup = false;
 
-                    rmemory.vfxColor = DBZSurvivorDef.VFXColor.Blue;
-                    rmemory.powerupBodyList = null;
+                    dbzSurvivorDef.vfxColor = DBZSurvivorDef.VFXColor.Blue;
+                    dbzSurvivorDef.powerupBodyList = null;
 
                     bodyComponent.portraitIcon = Assets.MainAssetBundle.LoadAsset<Sprite>("swoloSSJB").texture;
 
                     survivorDef.desiredSortPosition = 12.6f;
 
-                    AddPassive(component);
-                    AddPrimary(component);
+                    AddPassive(skillLocator);
+                    AddPrimary(skillLocator);
                     // The final form's secondary uses the "special" icon instead of the default
                     // "m2".
-                    AddSecondary(SWOLESURVIVORNAMEB, component, "_M2_NAME", "100X Beast Kamehameha", "_M2_DESCRIPTION", "Quickly charge a powerful Kamehameha for <style=cIsDamage>300%-1500% damage</style>.", new SerializableEntityStateType(typeof(BeastKamehameha)), "special");
+                    AddSecondary(SWOLESURVIVORNAMEB, skillLocator, "_M2_NAME", "100X Beast Kamehameha", "_M2_DESCRIPTION", "Quickly charge a powerful Kamehameha for <style=cIsDamage>300%-1500% damage</style>.", new SerializableEntityStateType(typeof(BeastKamehameha)), "special");
                     // This form gets the ray blast as its switch in place of the Ki blast.
                     // AddSwitch also reads skillLocator.secondary, so the call order matters here
                     // too.
-                    AddSwitch(SWOLESURVIVORNAMEB, component, "ALT_M2_NAME", "Ray Blast", "ALT_M2_DESCRIPTION", "Instantly shock an enemy for <style=cIsDamage>150%</style> damage.", new SerializableEntityStateType(typeof(RayBlast)), "ray");
-                    AddUtility(component);
+                    AddSwitch(SWOLESURVIVORNAMEB, skillLocator, "ALT_M2_NAME", "Ray Blast", "ALT_M2_DESCRIPTION", "Instantly shock an enemy for <style=cIsDamage>150%</style> damage.", new SerializableEntityStateType(typeof(RayBlast)), "ray");
+                    AddUtility(skillLocator);
                     // This is the only special here that uses a state other than a Kamehameha
                     // charge, and it has its own icon.
-                    AddSpecial(SWOLESURVIVORNAMEB, component, "_SPEC_NAME", "Beast Genkidama", "_SPEC_DESCRIPTION", "Charge a extremely powerful sphere of pure life energy by consuming nearby life energy for <style=cIsDamage>250%</style> damage, then release it. It explodes on collision, dealing all the damage it gathered at once in a large radius.", new SerializableEntityStateType(typeof(BaseGenkidamaState)), "genkidama");
+                    AddSpecial(SWOLESURVIVORNAMEB, skillLocator, "_SPEC_NAME", "Beast Genkidama", "_SPEC_DESCRIPTION", "Charge a extremely powerful sphere of pure life energy by consuming nearby life energy for <style=cIsDamage>250%</style> damage, then release it. It explodes on collision, dealing all the damage it gathered at once in a large radius.", new SerializableEntityStateType(typeof(BaseGenkidamaState)), "genkidama");
                     break;
             }
             // Registration happens after the switch, so the catalog entry carries the
             // form-specific colour and body list.
-            DBZSurvivorCatalog.AddDBZSurvivorDef(bodyComponent.baseNameToken, rmemory);
+            DBZSurvivorCatalog.AddDBZSurvivorDef(bodyComponent.baseNameToken, dbzSurvivorDef);
 
-            string nesting = "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > ";
+            string description = "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > " + Environment.NewLine + "<style=cSub>\r\n\r\n< ! > ";
             string fantasyOutro = "..and so he left, the beast unleashed.";
-            string fantasyOmae = "..and so he vanished, to be revived by Shenlong once more.";
+            string fantasyFail = "..and so he vanished, to be revived by Shenlong once more.";
 
             // These tokens are built from survivorNameKey the same way baseNameToken and
             // subtitleNameToken were, so the names resolve.
             LanguageAPI.Add(survivorNameKey + "_NAME", survivorName);
-            LanguageAPI.Add(survivorNameKey + "_DESCRIPTION", nesting);
+            LanguageAPI.Add(survivorNameKey + "_DESCRIPTION", description);
             LanguageAPI.Add(survivorNameKey + "_SUBTITLE", "The Beast Within");
             LanguageAPI.Add(survivorNameKey + "_OUTRO", fantasyOutro);
-            LanguageAPI.Add(survivorNameKey + "_FAIL", fantasyOmae);
+            LanguageAPI.Add(survivorNameKey + "_FAIL", fantasyFail);
 
             survivorDef.primaryColor = bodyComponent.bodyColor;
             // Forms are hidden from character select by default. The base form has no such setting
             // and always shows.
             survivorDef.hidden = config.Bind<bool>(new ConfigDefinition("Hidden Survivor", "Hidden"), true, new ConfigDescription("Hide in Character Select")).Value;
 
-            var indicator = bodyComponent.gameObject.AddComponent<DBZAimIndicator>();
+            bodyComponent.gameObject.AddComponent<DBZAimIndicator>();
 
             AddHitBoxes(bodyPrefab.transform);
         }
@@ -503,12 +503,12 @@ namespace Popo
         /// <summary>
         /// This enables and labels the passive slot. The same passive is shared by every form.
         /// </summary>
-        private static void AddPassive(SkillLocator component)
+        private static void AddPassive(SkillLocator skillLocator)
         {
-            component.passiveSkill.enabled = true;
-            component.passiveSkill.skillNameToken = "POPO_PASSIVE_NAME";
-            component.passiveSkill.skillDescriptionToken = "POPO_PASSIVE_DESCRIPTION";
-            component.passiveSkill.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("passive");
+            skillLocator.passiveSkill.enabled = true;
+            skillLocator.passiveSkill.skillNameToken = "POPO_PASSIVE_NAME";
+            skillLocator.passiveSkill.skillDescriptionToken = "POPO_PASSIVE_DESCRIPTION";
+            skillLocator.passiveSkill.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("passive");
         }
 
         /// <summary>
@@ -517,29 +517,29 @@ namespace Popo
         /// </summary>
         private static void AddPrimary(SkillLocator skillLocator)
         {
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
 
             LanguageAPI.Add("POPO_M1", "Fierce Fist");
 
-            mayDayTripperino.activationStateMachineName = "Weapon";
-            mayDayTripperino.activationState = new SerializableEntityStateType(typeof(DBZMeleeSkillState));
-            mayDayTripperino.baseMaxStock = 0;
-            mayDayTripperino.baseRechargeInterval = 0;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = true;
-            mayDayTripperino.rechargeStock = 0;
-            mayDayTripperino.requiredStock = 0;
-            mayDayTripperino.stockToConsume = 0;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("m1");
-            mayDayTripperino.skillDescriptionToken = "DBZ_MELEE_SKILL_DESCRIPTION";
-            mayDayTripperino.skillName = "POPO_M1";
-            mayDayTripperino.skillNameToken = "POPO_M1";
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            skillDef.activationStateMachineName = "Weapon";
+            skillDef.activationState = new SerializableEntityStateType(typeof(DBZMeleeSkillState));
+            skillDef.baseMaxStock = 0;
+            skillDef.baseRechargeInterval = 0;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = true;
+            skillDef.rechargeStock = 0;
+            skillDef.requiredStock = 0;
+            skillDef.stockToConsume = 0;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("m1");
+            skillDef.skillDescriptionToken = "DBZ_MELEE_SKILL_DESCRIPTION";
+            skillDef.skillName = "POPO_M1";
+            skillDef.skillNameToken = "POPO_M1";
+            ContentAddition.AddSkillDef(skillDef);
 
             // GenericSkill is added at runtime, so its private skill family field is filled by
             // reflection. The public skillFamily is read back only after that assignment. Each
@@ -551,8 +551,8 @@ namespace Popo
             SkillFamily skillFamily = skillLocator.primary.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
         }
@@ -566,31 +566,31 @@ namespace Popo
             LanguageAPI.Add(survivorNameKey + nameKey, Name);
             LanguageAPI.Add(survivorNameKey + descriptionKey, Description);
 
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
-            mayDayTripperino.activationStateMachineName = "NoMovement";
-            mayDayTripperino.activationState = state;
-            mayDayTripperino.baseMaxStock = 1;
-            mayDayTripperino.baseRechargeInterval = 6f;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = true;
-            mayDayTripperino.rechargeStock = 1;
-            mayDayTripperino.requiredStock = 1;
-            mayDayTripperino.stockToConsume = 1;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
-            mayDayTripperino.skillDescriptionToken = survivorNameKey + descriptionKey;
-            mayDayTripperino.skillName = survivorNameKey + nameKey;
-            mayDayTripperino.skillNameToken = survivorNameKey + nameKey;
-            mayDayTripperino.kiCost = 0.2f;
-            mayDayTripperino.isSwitch = true;
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            skillDef.activationStateMachineName = "NoMovement";
+            skillDef.activationState = state;
+            skillDef.baseMaxStock = 1;
+            skillDef.baseRechargeInterval = 6f;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = true;
+            skillDef.rechargeStock = 1;
+            skillDef.requiredStock = 1;
+            skillDef.stockToConsume = 1;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
+            skillDef.skillDescriptionToken = survivorNameKey + descriptionKey;
+            skillDef.skillName = survivorNameKey + nameKey;
+            skillDef.skillNameToken = survivorNameKey + nameKey;
+            skillDef.kiCost = 0.2f;
+            skillDef.isSwitch = true;
             // Keyword tokens come from the skill def's own list.
-            mayDayTripperino.keywordTokens = mayDayTripperino.newKeywordTokens;
+            skillDef.keywordTokens = skillDef.newKeywordTokens;
 
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            ContentAddition.AddSkillDef(skillDef);
 
             skillLocator.secondary = skillLocator.gameObject.AddComponent<GenericSkill>();
             SkillFamily newFam = ScriptableObject.CreateInstance<SkillFamily>();
@@ -599,8 +599,8 @@ namespace Popo
             SkillFamily skillFamily = skillLocator.secondary.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
         }
@@ -612,50 +612,50 @@ namespace Popo
         /// </summary>
         private static void AddKiBlastSwitch(SkillLocator skillLocator, string spriteName = "m2alt")
         {
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
-            mayDayTripperino.activationStateMachineName = "Slide";
-            mayDayTripperino.activationState = new SerializableEntityStateType(typeof(KiBlast));
-            mayDayTripperino.baseMaxStock = 1;
-            mayDayTripperino.baseRechargeInterval = 0.4f;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = false;
-            mayDayTripperino.rechargeStock = 1;
-            mayDayTripperino.requiredStock = 1;
-            mayDayTripperino.stockToConsume = 1;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
-            mayDayTripperino.skillDescriptionToken = "DBZ_KIBLAST_SKILL_DESCRIPTION";
-            mayDayTripperino.skillName = "DBZ_KIBLAST_SKILL_NAME";
-            mayDayTripperino.skillNameToken = "DBZ_KIBLAST_SKILL_NAME";
-            mayDayTripperino.kiCost = 0.05f;
-            mayDayTripperino.isSwitch = true;
-            mayDayTripperino.isAimBased = true;
-            mayDayTripperino.keywordTokens = mayDayTripperino.newKeywordTokens;
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            skillDef.activationStateMachineName = "Slide";
+            skillDef.activationState = new SerializableEntityStateType(typeof(KiBlast));
+            skillDef.baseMaxStock = 1;
+            skillDef.baseRechargeInterval = 0.4f;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = false;
+            skillDef.rechargeStock = 1;
+            skillDef.requiredStock = 1;
+            skillDef.stockToConsume = 1;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
+            skillDef.skillDescriptionToken = "DBZ_KIBLAST_SKILL_DESCRIPTION";
+            skillDef.skillName = "DBZ_KIBLAST_SKILL_NAME";
+            skillDef.skillNameToken = "DBZ_KIBLAST_SKILL_NAME";
+            skillDef.kiCost = 0.05f;
+            skillDef.isSwitch = true;
+            skillDef.isAimBased = true;
+            skillDef.keywordTokens = skillDef.newKeywordTokens;
 
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            ContentAddition.AddSkillDef(skillDef);
 
             // This GenericSkill is not assigned to any named slot. It is reached only through the
             // switch behaviour below.
-            GenericSkill extraSkillLocator1 = skillLocator.gameObject.AddComponent<GenericSkill>();
+            GenericSkill extraSkill = skillLocator.gameObject.AddComponent<GenericSkill>();
             SkillFamily newFam = ScriptableObject.CreateInstance<SkillFamily>();
             newFam.variants = new SkillFamily.Variant[1];
-            Reflection.SetFieldValue<SkillFamily>(extraSkillLocator1, "_skillFamily", newFam);
-            SkillFamily skillFamily = extraSkillLocator1.skillFamily;
+            Reflection.SetFieldValue<SkillFamily>(extraSkill, "_skillFamily", newFam);
+            SkillFamily skillFamily = extraSkill.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
 
             SkillSwitchBehaviour switchComponent = skillLocator.gameObject.AddComponent<SkillSwitchBehaviour>();
             // The list order is fixed: index 0 is the slotted secondary and index 1 is the
             // alternate. This line throws if the secondary slot has not been set up yet.
-            switchComponent.secondarySkillDefList = new List<SkillDef>() { skillLocator.secondary.skillFamily.variants[0].skillDef, mayDayTripperino };
+            switchComponent.secondarySkillDefList = new List<SkillDef>() { skillLocator.secondary.skillFamily.variants[0].skillDef, skillDef };
         }
 
         /// <summary>
@@ -667,46 +667,46 @@ namespace Popo
             LanguageAPI.Add(survivorNameKey + nameKey, Name);
             LanguageAPI.Add(survivorNameKey + descriptionKey, Description);
 
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
-            mayDayTripperino.activationStateMachineName = "Slide";
-            mayDayTripperino.activationState = state;
-            mayDayTripperino.baseMaxStock = 1;
-            mayDayTripperino.baseRechargeInterval = 0.4f;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = false;
-            mayDayTripperino.rechargeStock = 1;
-            mayDayTripperino.requiredStock = 1;
-            mayDayTripperino.stockToConsume = 1;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
-            mayDayTripperino.skillDescriptionToken = survivorNameKey + descriptionKey;
-            mayDayTripperino.skillName = survivorNameKey + nameKey;
-            mayDayTripperino.skillNameToken = survivorNameKey + nameKey;
-            mayDayTripperino.kiCost = 0.05f;
-            mayDayTripperino.isSwitch = true;
-            mayDayTripperino.isAimBased = true;
-            mayDayTripperino.keywordTokens = mayDayTripperino.newKeywordTokens;
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            skillDef.activationStateMachineName = "Slide";
+            skillDef.activationState = state;
+            skillDef.baseMaxStock = 1;
+            skillDef.baseRechargeInterval = 0.4f;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = false;
+            skillDef.rechargeStock = 1;
+            skillDef.requiredStock = 1;
+            skillDef.stockToConsume = 1;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
+            skillDef.skillDescriptionToken = survivorNameKey + descriptionKey;
+            skillDef.skillName = survivorNameKey + nameKey;
+            skillDef.skillNameToken = survivorNameKey + nameKey;
+            skillDef.kiCost = 0.05f;
+            skillDef.isSwitch = true;
+            skillDef.isAimBased = true;
+            skillDef.keywordTokens = skillDef.newKeywordTokens;
 
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            ContentAddition.AddSkillDef(skillDef);
 
-            GenericSkill extraSkillLocator1 = skillLocator.gameObject.AddComponent<GenericSkill>();
+            GenericSkill extraSkill = skillLocator.gameObject.AddComponent<GenericSkill>();
             SkillFamily newFam = ScriptableObject.CreateInstance<SkillFamily>();
             newFam.variants = new SkillFamily.Variant[1];
-            Reflection.SetFieldValue<SkillFamily>(extraSkillLocator1, "_skillFamily", newFam);
-            SkillFamily skillFamily = extraSkillLocator1.skillFamily;
+            Reflection.SetFieldValue<SkillFamily>(extraSkill, "_skillFamily", newFam);
+            SkillFamily skillFamily = extraSkill.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
 
             SkillSwitchBehaviour switchComponent = skillLocator.gameObject.AddComponent<SkillSwitchBehaviour>();
-            switchComponent.secondarySkillDefList = new List<SkillDef>() { skillLocator.secondary.skillFamily.variants[0].skillDef, mayDayTripperino };
+            switchComponent.secondarySkillDefList = new List<SkillDef>() { skillLocator.secondary.skillFamily.variants[0].skillDef, skillDef };
         }
 
         /// <summary>
@@ -715,27 +715,27 @@ namespace Popo
         /// </summary>
         private static void AddUtility(SkillLocator skillLocator, string spriteName = "utility")
         {
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
-            mayDayTripperino.activationStateMachineName = "NoMovement";
-            mayDayTripperino.activationState = new SerializableEntityStateType(typeof(BaseKiState));
-            mayDayTripperino.baseMaxStock = 0;
-            mayDayTripperino.baseRechargeInterval = 0;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = true;
-            mayDayTripperino.rechargeStock = 0;
-            mayDayTripperino.requiredStock = 0;
-            mayDayTripperino.stockToConsume = 0;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
-            mayDayTripperino.skillDescriptionToken = "DBZ_KICHARGE_DESCRIPTION";
-            mayDayTripperino.skillName = "DBZ_KICHARGE_NAME";
-            mayDayTripperino.skillNameToken = "DBZ_KICHARGE_NAME";
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            skillDef.activationStateMachineName = "NoMovement";
+            skillDef.activationState = new SerializableEntityStateType(typeof(BaseKiState));
+            skillDef.baseMaxStock = 0;
+            skillDef.baseRechargeInterval = 0;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = true;
+            skillDef.rechargeStock = 0;
+            skillDef.requiredStock = 0;
+            skillDef.stockToConsume = 0;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
+            skillDef.skillDescriptionToken = "DBZ_KICHARGE_DESCRIPTION";
+            skillDef.skillName = "DBZ_KICHARGE_NAME";
+            skillDef.skillNameToken = "DBZ_KICHARGE_NAME";
 
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            ContentAddition.AddSkillDef(skillDef);
 
             skillLocator.utility = skillLocator.gameObject.AddComponent<GenericSkill>();
             SkillFamily newFam = ScriptableObject.CreateInstance<SkillFamily>();
@@ -744,8 +744,8 @@ namespace Popo
             SkillFamily skillFamily = skillLocator.utility.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
         }
@@ -759,29 +759,29 @@ namespace Popo
             LanguageAPI.Add(survivorNameKey + nameKey, Name);
             LanguageAPI.Add(survivorNameKey + descriptionKey, Description);
 
-            var mayDayTripperino = ScriptableObject.CreateInstance<DBZSkillDef>();
-            mayDayTripperino.activationStateMachineName = "NoMovement";
-            mayDayTripperino.activationState = state;
-            mayDayTripperino.baseMaxStock = 1;
-            mayDayTripperino.baseRechargeInterval = 12;
-            mayDayTripperino.beginSkillCooldownOnSkillEnd = true;
-            mayDayTripperino.canceledFromSprinting = false;
-            mayDayTripperino.fullRestockOnAssign = true;
-            mayDayTripperino.interruptPriority = InterruptPriority.Any;
-            mayDayTripperino.isCombatSkill = true;
-            mayDayTripperino.mustKeyPress = false;
-            mayDayTripperino.cancelSprintingOnActivation = true;
-            mayDayTripperino.rechargeStock = 1;
-            mayDayTripperino.requiredStock = 1;
-            mayDayTripperino.stockToConsume = 1;
-            mayDayTripperino.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
-            mayDayTripperino.skillDescriptionToken = survivorNameKey + descriptionKey;
-            mayDayTripperino.skillName = survivorNameKey + nameKey;
-            mayDayTripperino.skillNameToken = survivorNameKey + nameKey;
-            mayDayTripperino.kiCost = 0.55f;
-            mayDayTripperino.keywordTokens = mayDayTripperino.newKeywordTokens;
+            var skillDef = ScriptableObject.CreateInstance<DBZSkillDef>();
+            skillDef.activationStateMachineName = "NoMovement";
+            skillDef.activationState = state;
+            skillDef.baseMaxStock = 1;
+            skillDef.baseRechargeInterval = 12;
+            skillDef.beginSkillCooldownOnSkillEnd = true;
+            skillDef.canceledFromSprinting = false;
+            skillDef.fullRestockOnAssign = true;
+            skillDef.interruptPriority = InterruptPriority.Any;
+            skillDef.isCombatSkill = true;
+            skillDef.mustKeyPress = false;
+            skillDef.cancelSprintingOnActivation = true;
+            skillDef.rechargeStock = 1;
+            skillDef.requiredStock = 1;
+            skillDef.stockToConsume = 1;
+            skillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>(spriteName);
+            skillDef.skillDescriptionToken = survivorNameKey + descriptionKey;
+            skillDef.skillName = survivorNameKey + nameKey;
+            skillDef.skillNameToken = survivorNameKey + nameKey;
+            skillDef.kiCost = 0.55f;
+            skillDef.keywordTokens = skillDef.newKeywordTokens;
 
-            ContentAddition.AddSkillDef(mayDayTripperino);
+            ContentAddition.AddSkillDef(skillDef);
 
             skillLocator.special = skillLocator.gameObject.AddComponent<GenericSkill>();
 
@@ -791,8 +791,8 @@ namespace Popo
             SkillFamily skillFamily = skillLocator.special.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = mayDayTripperino,
-                viewableNode = new ViewablesCatalog.Node(mayDayTripperino.skillNameToken, false, null)
+                skillDef = skillDef,
+                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
             ContentAddition.AddSkillFamily(skillFamily);
         }
