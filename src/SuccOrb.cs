@@ -35,11 +35,11 @@ namespace Popo{
                     effectData.SetHurtBoxReference(target);
                     EffectManager.SpawnEffect(DBZUtils.Prefabs.rayBlastEffect, effectData, true);
                 }
-                EffectData effectData2 = new EffectData{
+                EffectData impactEffectData = new EffectData{
                     origin = target.GetComponent<CharacterBody>().corePosition,
                 };
-                effectData2.SetHurtBoxReference(target);
-                EffectManager.SpawnEffect(DBZUtils.Prefabs.rayBlastImpactEffect, effectData2, false);
+                impactEffectData.SetHurtBoxReference(target);
+                EffectManager.SpawnEffect(DBZUtils.Prefabs.rayBlastImpactEffect, impactEffectData, false);
 
                 HealthComponent healthComponent = target.GetComponent<HealthComponent>();
                 // Damage is applied only on the server.
@@ -120,36 +120,35 @@ namespace Popo{
                 Vector3 position = body ? body.corePosition : transform.position;
                 TeamIndex teamIndex = body ? body.teamComponent.teamIndex : TeamIndex.Player;
                 List<ProjectileController> list = InstanceTracker.GetInstancesList<ProjectileController>();
-                List<ProjectileController> list2 = new List<ProjectileController>();
+                List<ProjectileController> nearbyProjectiles = new List<ProjectileController>();
                 int count = list.Count;
                 for (int i = 0; i < count; i++){
                     ProjectileController projectileController = list[i];
                     // Skips projectiles flagged as undeletable and those on the owner's team.
                     if (!projectileController.cannotBeDeleted && projectileController.teamFilter.teamIndex != teamIndex && Vector3.Distance(projectileController.transform.position, position) <= maxDistance){
-                        list2.Add(projectileController);
+                        nearbyProjectiles.Add(projectileController);
                     }
                 }
 
                 int j = 0;
-                int count2 = list2.Count;
-                while (j < count2){
-                    ProjectileController projectileController2 = list2[j];
-                    if (projectileController2){
+                int nearbyCount = nearbyProjectiles.Count;
+                while (j < nearbyCount){
+                    ProjectileController nearbyProjectile = nearbyProjectiles[j];
+                    if (nearbyProjectile){
                         // The timer resets only when a projectile is consumed, so with none nearby
                         // the check repeats every tick.
                         stopwatch = 0;
-                        Vector3 position2 = projectileController2.transform.position;
                         // The orb is created only on the server; destruction happens on every
                         // instance.
                         if (NetworkServer.active){
                             PopoSuccOrb popoSuccOrb = new PopoSuccOrb{
-                                origin = position2,
+                                origin = nearbyProjectile.transform.position,
                                 target = body ? body.mainHurtBox : null,
                                 speed = 25f,
                             };
                             OrbManager.instance.AddOrb(popoSuccOrb);
                         }
-                        Destroy(projectileController2.gameObject);
+                        Destroy(nearbyProjectile.gameObject);
                         // One projectile per interval; the rest wait for later ticks.
                         break;
                     }
