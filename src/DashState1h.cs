@@ -14,7 +14,7 @@ namespace Popo{
         private float duration = 1.8f;
         private Vector3 blinkVector = Vector3.zero;
         private float speedCoefficient = 400f;
-        private bool canTP;
+        private bool wallBehind;
 
         protected virtual void PlayAnimation(){
             base.PlayAnimation("FullBody, Override", "Beam1h", "M2", duration);
@@ -56,10 +56,10 @@ namespace Popo{
                     eventBehaviour.dashCount--;
                     // Teleport back 18 units only if nothing in the world layer lies within those
                     // 18 units behind, so the body is not placed inside geometry.
-                    canTP = Physics.Raycast(characterBody.corePosition, -characterDirection.forward, out RaycastHit raycastHit, 18f, LayerIndex.world.mask);
+                    wallBehind = Physics.Raycast(characterBody.corePosition, -characterDirection.forward, out _, 18f, LayerIndex.world.mask);
                     AkSoundEngine.PostEvent(DBZUtils.Sounds.Play_DBZ_Common_Shunpo, gameObject);
                     EffectManager.SimpleEffect(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Brother/BrotherDashEffect.prefab").WaitForCompletion(), characterBody.footPosition, Quaternion.identity, false);
-                    if (!canTP && isAuthority){
+                    if (!wallBehind && isAuthority){
                         // Only the authority moves the body; every instance still plays the sound
                         // and effect above.
                         TeleportHelper.TeleportBody(characterBody, characterBody.footPosition + -characterDirection.forward * 18);

@@ -13,12 +13,12 @@ namespace Popo{
         /// Static, so the hand alternation is shared by every user of this skill, not per
         /// character.
         /// </summary>
-        private static bool hasFired;
+        private static bool rightHand;
 
         public override void OnEnter(){
             // Flips each cast: first cast uses the right hand, next the left, and so on.
-            hasFired = !hasFired;
-            if (hasFired){
+            rightHand = !rightHand;
+            if (rightHand){
                 animName = "KiBlastR";
                 muzzleString = "muzzleHandR";
             }
