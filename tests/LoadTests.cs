@@ -8,7 +8,7 @@ using RoR2;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1-J3: what MainPlugin.Awake registers.</summary>
+/// <summary>What MainPlugin.Awake registers.</summary>
 public class LoadTests : GameTest
 {
     static SurvivorDef[] FirstLoad => NameTokens.Select(Survivor).ToArray();

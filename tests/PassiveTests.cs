@@ -4,7 +4,7 @@ using RoR2.Projectile;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5: Energy Absorption on a spawned body.</summary>
+/// <summary>Energy Absorption on a spawned body.</summary>
 public class PassiveTests : GameTest
 {
     ProjectileController Projectile(Vector3 position, TeamIndex team, bool cannotBeDeleted = false)

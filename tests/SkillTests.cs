@@ -5,7 +5,7 @@ using RoR2;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J6-J11: each skill fired from its slot on a body spawned from the registered survivor.</summary>
+/// <summary>Each skill fired from its slot on a body spawned from the registered survivor.</summary>
 public class SkillTests : GameTest
 {
     static Transform Model(GameObject body) => body.GetComponent<ModelLocator>().modelTransform;
